@@ -35,7 +35,7 @@ public class Loader : Singleton<Loader> {
     void Start()
     {
         localName = "Loader";
-        map = Map.create();
+        if (map == null) map = Map.create();
     }
 
     /// <summary>
@@ -130,7 +130,10 @@ public class Loader : Singleton<Loader> {
         WWW www = WWW.LoadFromCacheOrDownload(path,version);
         yield return www;
         AssetBundle bundle = www.assetBundle;
-        map.add(sourceName, bundle);
+        if (bundle != null)
+            map.add(sourceName, bundle);
+        else
+            bundle = getBoundle(sourceName);
 
         if(complete!=null )
         {
