@@ -18,7 +18,7 @@ public class Singleton<T> : UnityEngine.MonoBehaviour where T : UnityEngine.Mono
             {
                 GameObject obj1 = new GameObject();
                 obj1.name = "Singleton"; 
-                m_instance = (T)obj1.AddComponent<T>();//add myselft to GameObject.
+                m_instance = obj1.AddComponent<T>();//add myselft to GameObject.
             }
 
             return m_instance;
