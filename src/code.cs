@@ -16,9 +16,9 @@ public class Singleton<T> : UnityEngine.MonoBehaviour where T : UnityEngine.Mono
         get {
             if (m_instance == null)
             {
-                GameObject obj1 = new GameObject();
-                obj1.name = "Singleton"; 
-                m_instance = obj1.AddComponent<T>();//add myselft to GameObject.
+                GameObject obj = new GameObject();
+                obj.name = "Singleton"; 
+                m_instance = obj.AddComponent<T>();//add myselft to GameObject.
             }
 
             return m_instance;
@@ -51,12 +51,12 @@ public class Loader : Singleton<Loader> {
         WWW w = new WWW(path);
         yield return w;
 
-        string loadTxt = w.text;
+        string text = w.text;
         w = null;
 
         if(complete!=null)
         {
-            complete(loadTxt);
+            complete(text);
         }
     }
 
@@ -74,8 +74,8 @@ public class Loader : Singleton<Loader> {
         WWW dllWWW = new WWW(dllPath);  //加载dll
         yield return dllWWW;
 
-        Assembly ass = System.Reflection.Assembly.Load(dllWWW.bytes);
-        Type type = ass.GetType(scriptName);
+        Assembly assembly = System.Reflection.Assembly.Load(dllWWW.bytes);
+        Type type = assembly.GetType(scriptName);
         if(complete!=null)
         {
            complete(type);
@@ -88,8 +88,8 @@ public class Loader : Singleton<Loader> {
 
         if(bundle == null)
         {
-            TextAsset bundlFile =(TextAsset)Resources.Load(path);
-            bundle = AssetBundle.CreateFromMemoryImmediate(bundlFile.bytes);
+            TextAsset bundleFile =(TextAsset)Resources.Load(path);
+            bundle = AssetBundle.CreateFromMemoryImmediate(bundleFile.bytes);
 
             if(bundle!=null)
             {
